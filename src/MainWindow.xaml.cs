@@ -65,6 +65,18 @@ namespace RefreshGroupSummaries
 
         void timer_Tick(object sender, EventArgs e)
         {
+            int levels = this.xamGrid1.GroupBySettings.GroupByColumns.Count;
+            if (levels > 1)
+            {
+                // rowUpdateList holds one index per grouping level; a new level starts at 0.
+                while (rowUpdateList.Count < levels)
+                    rowUpdateList.Add(0);
+                if (rowUpdateList.Count > levels)
+                    rowUpdateList.RemoveRange(levels, rowUpdateList.Count - levels);
+                RefreshSummaries(this.xamGrid1.Rows, 0);
+                return;
+            }
+
             if (this.xamGrid1.GroupBySettings.GroupByColumns.Count > 0)
             {
                 // The number of top-level rows can shrink between ticks when grouping changes, so
