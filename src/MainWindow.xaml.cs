@@ -162,7 +162,7 @@ namespace RefreshGroupSummaries
 
         public string name { get { return this._name; } set { this._name = value; } }
         public string department { get { return this._department; } set { this._department = value; } }
-        public double salary { get { return this._salary; } set { this._salary = value; } }
+        public double salary { get { return Interlocked.CompareExchange(ref this._salary, 0.0, 0.0); } set { Interlocked.Exchange(ref this._salary, value); } }
         public string email { get { return this._email; } set { this._email = value; } }
     }
 
